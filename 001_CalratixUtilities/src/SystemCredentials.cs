@@ -7,10 +7,19 @@ namespace Calratix.Common
     /// </summary>
     public class SystemCredentials
     {
+        /// <summary>
+        /// The user's name, unique in the user list
+        /// </summary>
         public string UserName { get; set; }
 
+        /// <summary>
+        /// The user's password
+        /// </summary>
         public string Password { get; set; }
 
+        /// <summary>
+        /// The user's id
+        /// </summary>
         public Guid UserId { get; set; }
     }
 }
