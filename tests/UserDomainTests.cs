@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Calratix.Common;
 using Calratix.Utilities;
 using Xunit;
@@ -9,7 +10,7 @@ namespace Calratix.Tests
 {
     /// <summary>
     /// UserDomain reads its file once per process, so its tests share this class, which removes the
-    /// user file before the first read; each test reads UserList first, as a caller does
+    /// user file before the first read; ForgetList drops the list read, as a fresh process has none
     /// </summary>
     public class UserDomainTests
     {
@@ -21,6 +22,11 @@ namespace Calratix.Tests
         private static SystemCredentials User(string name, string password)
         {
             return new SystemCredentials { UserName = name, Password = password, UserId = Guid.NewGuid() };
+        }
+
+        private static void ForgetList()
+        {
+            typeof(UserDomain).GetField("_userList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         [Fact]
@@ -35,6 +41,7 @@ namespace Calratix.Tests
             SystemCredentials user = User("added", "pw");
 
             Assert.DoesNotContain(user, UserDomain.UserList);
+            ForgetList();
             Assert.True(UserDomain.AddUser(user));
             Assert.False(UserDomain.AddUser(User("added", "other")));
             Assert.Contains(user, UserDomain.UserList);
@@ -45,6 +52,7 @@ namespace Calratix.Tests
         {
             Assert.DoesNotContain(UserDomain.UserList, x => x.UserName == "updated");
             Assert.True(UserDomain.AddUser(User("updated", "old")));
+            ForgetList();
 
             Assert.True(UserDomain.UpdateUser(User("updated", "new")));
             Assert.Equal("new", UserDomain.UserList.Single(x => x.UserName == "updated").Password);
@@ -56,6 +64,7 @@ namespace Calratix.Tests
         {
             Assert.DoesNotContain(UserDomain.UserList, x => x.UserName == "deleted");
             Assert.True(UserDomain.AddUser(User("deleted", "pw")));
+            ForgetList();
 
             Assert.True(UserDomain.DeleteUser(User("deleted", "other")));
             Assert.DoesNotContain(UserDomain.UserList, x => x.UserName == "deleted");

@@ -30,7 +30,7 @@ namespace Calratix.Utilities
                         _userList = LoadUserFile();
                     }
 
-                    return _userList.AsReadOnly();
+                    return _userList.ToList().AsReadOnly();
                 }
             }
         }
@@ -45,7 +45,7 @@ namespace Calratix.Utilities
             lock (_locker)
             {
                 if (_userList == null)
-                    return false;
+                    _userList = LoadUserFile();
 
                 if (_userList.Where(x => x.UserName == user.UserName).Count() == 0)
                 {
@@ -70,7 +70,7 @@ namespace Calratix.Utilities
             lock (_locker)
             {
                 if (_userList == null)
-                    return false;
+                    _userList = LoadUserFile();
 
                 SystemCredentials userfound = _userList.Where(x => x.UserName == user.UserName).FirstOrDefault();
 
@@ -97,7 +97,7 @@ namespace Calratix.Utilities
             lock (_locker)
             {
                 if (_userList == null)
-                    return false;
+                    _userList = LoadUserFile();
 
                 SystemCredentials userfound = _userList.Where(x => x.UserName == user.UserName).FirstOrDefault();
 
