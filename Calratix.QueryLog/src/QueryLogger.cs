@@ -48,7 +48,7 @@ namespace Calratix.QueryLog
 				if(!string.IsNullOrEmpty(query.IPMask))
 					clientip = query.IPMask;
 
-				string data = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ff") + "\t" + clientip + "\t" + count + "\t" + elapsed + "\t" + (fromcache == true ? "1" : "0") + "\t" + query.ToString() + "\r\n";
+				string data = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ff") + "\t" + clientip + "\t" + count + "\t" + elapsed + "\t" + (fromcache ? "1" : "0") + "\t" + query.ToString() + "\r\n";
 
 				File.AppendAllText(filename, data);
 			}
@@ -59,8 +59,7 @@ namespace Calratix.QueryLog
 			get
 			{
 				string todate = DateTime.Now.ToString("yyyy-MM-dd");
-				string f = Path.Combine(_path, todate) + ".query.log";
-				return f;
+				return Path.Combine(_path, todate) + ".query.log";
 			}
 		}
 
@@ -72,9 +71,7 @@ namespace Calratix.QueryLog
 				{
 					if(OperationContext.Current.IncomingMessageProperties != null)
 					{
-						object o = OperationContext.Current.IncomingMessageProperties[RemoteEndpointMessageProperty.Name];
-
-						RemoteEndpointMessageProperty remoteEndpointMessageProperty = o as RemoteEndpointMessageProperty;
+						RemoteEndpointMessageProperty remoteEndpointMessageProperty = OperationContext.Current.IncomingMessageProperties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
 
 						if(remoteEndpointMessageProperty != null)
 						{
