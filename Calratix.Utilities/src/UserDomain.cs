@@ -17,7 +17,7 @@ namespace Calratix.Utilities
         static object _locker = new object();
 
         /// <summary>
-        /// Properties
+        /// Gets the user list, read from the user file on first use
         /// </summary>
         public static ReadOnlyCollection<SystemCredentials> UserList
         {
